@@ -9,7 +9,7 @@ if ! command -v mono >/dev/null; then
 fi
 dotnet build Security.sln || exit 1
 status=0
-for project in tests/003.NamedPipeSupport.Tests; do
+for project in tests/003.NamedPipeSupport.Tests tests/BuildLogic.Tests; do
   dotnet test "$project" --no-build || status=1
 done
 exit $status

@@ -6,8 +6,6 @@ using NiceIO;
 using Bee.Core;
 using UnityEditor.iOS.Xcode;
 using Bee.NativeProgramSupport;
-using Unity.Data.MultiFileValue;
-using Unity.IL2CPP.Building.Macho;
 
 namespace MacStandalonePlayerBuildProgram
 {
