@@ -12,4 +12,6 @@ status=0
 for project in tests/003.NamedPipeSupport.Tests tests/BuildLogic.Tests; do
   dotnet test "$project" --no-build || status=1
 done
+mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  tests/001.RemotingDBInterface.Tests/bin/Debug/net48/RemotingDBInterface.Tests.dll -noshadow || status=1
 exit $status

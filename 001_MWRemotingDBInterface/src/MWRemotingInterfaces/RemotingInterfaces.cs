@@ -13,11 +13,6 @@ using System.Net.Sockets;
 using LPI.Common;
 using LPI.Common.Configuration;
 using LPI.AssetManagement;
-using LPI.RemoteAccess;
-using LPI.ExternalAccess;
-using DBAdapter = LPI.DataAccessLayer.MWAdapter;
-using LPI.CommunicationAssets;
-using LPI.CommunicationAssets.Communication;
 
 namespace MWRemotingInterfaces
 {   

@@ -7,7 +7,6 @@ using System;
 using System.ServiceModel;
 using MWRemotingDBInterface.MWExpertSystemController;
 using LPI.Communication.Commands;
-using LPI.DataAccessLayer;
 
 namespace MWRemotingDBInterface.MWExpertystemController {
     /// <summary>
