@@ -9,7 +9,7 @@ if ! command -v mono >/dev/null; then
 fi
 dotnet build Security.sln || exit 1
 status=0
-for project in tests/003.NamedPipeSupport.Tests tests/BuildLogic.Tests; do
+for project in tests/003.NamedPipeSupport.Tests tests/007.LicensingClient.Tests tests/BuildLogic.Tests; do
   dotnet test "$project" --no-build || status=1
 done
 mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
