@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using log4net;
 using log4net.Config;
 using LicensingStandIns;
 using Microsoft.AspNetCore.Builder;
@@ -74,7 +75,7 @@ namespace Unity.Licensing.Client
             }
             settings.TryGetConfiguration("pipeName", out var pipeName);
 
-            BasicConfigurator.Configure();
+            BasicConfigurator.Configure(LogManager.GetRepository(typeof(Program).Assembly));
             var certificateStore = new CertificateStoreStandIn();
             var systemInfo = new MachineSystemInfo();
             var machineContext = new MachineContextProvider(systemInfo);

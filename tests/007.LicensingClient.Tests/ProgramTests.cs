@@ -14,6 +14,7 @@ public class ProgramTests : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
         var settings = Path.GetTempFileName();
         File.WriteAllText(settings, $"{{\"licensingServiceBaseUrl\":\"http://localhost:8080/\",\"pipeName\":\"{m_Pipe}\"}}");
         m_App = Program.Build(new JsonServicesConfiguration(settings));
@@ -58,7 +59,9 @@ public class ProgramTests : IAsyncLifetime
     {
         var ok = await Post("Entitlements", "{\"entitlements\":[\"com.unity.pro\",\"com.example.package\"]}");
         Assert.Equal(200, Code(ok));
+        Assert.Equal("PackageEnforcerNotInitialized", ok.GetProperty("entitlements").GetProperty("com.example.package").GetString());
         Assert.Equal(400, Code(await Post("Entitlements", "{\"entitlements\":[\" \"]}")));
+        Assert.Equal(400, Code(await Post("Entitlements", "{\"entitlements\":[\"com.*.pro\"]}")));
     }
 
     [Fact]
@@ -91,5 +94,24 @@ public class ProgramTests : IAsyncLifetime
         var response = await Post("ULFActivation", "{\"serial\":\"XX-XXXX\"}");
         Assert.NotEqual(200, Code(response));
         Assert.False(string.IsNullOrEmpty(response.GetProperty("responseStatus").GetString()));
+    }
+
+    [Fact]
+    public async Task ReturnLicenseEndsTheOnlySession()
+    {
+        await Post("Handshake", "{\"protocolVersion\":\"1.0\",\"userAgent\":\"tests\"}");
+        Assert.Equal(200, Code(await Post("ReturnLicense", "{}")));
+    }
+
+    [Fact]
+    public async Task ManualActivationWritesTheLicenceRequest()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var response = await Post("ManualLicenseActivation", $"{{\"folderPath\":\"{folder}\",\"unityVersion\":\"2020.1.0\"}}");
+        Assert.Equal(201, Code(response));
+        var request = File.ReadAllText(response.GetProperty("filePath").GetString());
+        Assert.Contains("2020.1.0", request);
+        Assert.Contains(Environment.MachineName, request);
+        Assert.Equal(400, Code(await Post("ManualLicenseActivation", "{\"folderPath\":\"/proc/no/such\"}")));
     }
 }
