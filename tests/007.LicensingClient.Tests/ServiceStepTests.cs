@@ -9,14 +9,17 @@ using Unity.Licensing.Platform.FileSystem;
 using LicensingStandIns;
 using Xunit;
 
-// Server answers that grant nothing: a send without an rx id, a transaction without one, and a
-// revocation (1404). Each call is counted so that a test sees where the step chain stopped.
+// Server answers that grant nothing: a send without an rx id, a transaction with the rx id it is
+// given (none by default), no licence, and a revocation (1404). Each call is counted so that a test
+// sees where the step chain stopped, and each ULF request body is kept as the server read it.
 public class ServiceStepTests
 {
     private class Answers : IGenesisClient
     {
         public readonly List<string> Calls = new();
+        public readonly List<string> Requests = new();
         public bool BeginSucceeds;
+        public string BeginRx;
 
         public Task<ResultWithCode<ActivationManagementResponse>> UpdateActivations(ActivationManagementRequest request) => throw new NotSupportedException();
 
@@ -28,6 +31,7 @@ public class ServiceStepTests
         public Task<ResultWithCode<LegacyLicenseDataResponse>> SendLicenseData(Stream licenseRequest, LicenseCommand command, string txId)
         {
             Calls.Add("send");
+            Requests.Add(new StreamReader(licenseRequest).ReadToEnd());
             return Task.FromResult(Result.Ok(new LegacyLicenseDataResponse(), 200));
         }
 
@@ -35,13 +39,14 @@ public class ServiceStepTests
         {
             Calls.Add("begin");
             return Task.FromResult(BeginSucceeds
-                ? Result.Ok(new LegacyLicenseTransactionResponse(), 200)
+                ? Result.Ok(new LegacyLicenseTransactionResponse { Transaction = new LegacyLicenseTransaction { Rx = BeginRx } }, 200)
                 : Result.Fail<LegacyLicenseTransactionResponse>(503, "refused", null));
         }
 
         public Task<ResultWithCode<Stream>> GetLegacyLicense(Stream licenseRequest, LicenseCommand command, string txId, string rxId)
         {
             Calls.Add("get");
+            Requests.Add(new StreamReader(licenseRequest).ReadToEnd());
             return Task.FromResult(Result.Fail<Stream>(503, "refused", null));
         }
     }
@@ -69,6 +74,17 @@ public class ServiceStepTests
         var result = await Service(answers).ActivateUlfLicense("SERIAL");
         Assert.Equal(502, result.Code);
         Assert.Equal(new[] { "send", "begin" }, answers.Calls);
+    }
+
+    [Fact]
+    public async Task UlfRequestReachesBothServerCalls()
+    {
+        var answers = new Answers { BeginSucceeds = true, BeginRx = "rx" };
+        var result = await Service(answers).ActivateUlfLicense("SERIAL");
+        Assert.Equal(503, result.Code);
+        Assert.Equal(new[] { "send", "begin", "get" }, answers.Calls);
+        Assert.Contains("<", answers.Requests[0]);
+        Assert.Equal(answers.Requests[0], answers.Requests[1]);
     }
 
     [Fact]

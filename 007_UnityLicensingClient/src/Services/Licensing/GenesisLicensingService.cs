@@ -137,9 +137,10 @@ namespace Unity.Licensing.Client.Services.Licensing
             k_Log.Info("Trying to write updated entitlement license file...");
             // The response is parsed before the lock is taken, so malformed XML throws here and
             // leaves the existing file as it was; the exception is caught in
-            // UpdateEntitlementLicenseFile.
+            // UpdateEntitlementLicenseFile. The response stream is disposed either way.
             var doc = new XmlDocument();
-            doc.Load(genesisResult.Value);
+            using var responseStream = genesisResult.Value;
+            doc.Load(responseStream);
 
             lock (s_EntitlementFileLock)
             {
@@ -277,7 +278,7 @@ namespace Unity.Licensing.Client.Services.Licensing
         /// <summary>
         /// The request stream is copied before it is handed to the client, and the copy replaces it
         /// on the transaction, so GetUlfLicense gets a separate stream holding the same request
-        /// data.
+        /// data. Both are rewound after the copy, so each call sends the whole request.
         /// </summary>
         private async Task<ResultWithCode<UlfTransaction>> SendLicenseData(UlfTransaction transaction)
         {
@@ -285,6 +286,8 @@ namespace Unity.Licensing.Client.Services.Licensing
 
             var ulfStreamForSecondRequest = new MemoryStream();
             await transaction.LicenseRequestStream.CopyToAsync(ulfStreamForSecondRequest);
+            transaction.LicenseRequestStream.Position = 0;
+            ulfStreamForSecondRequest.Position = 0;
 
             var sendLicenseDataResult = await m_GenesisClient.SendLicenseData(transaction.LicenseRequestStream, transaction.Command, transaction.TxId);
             if (!sendLicenseDataResult.Success)
