@@ -70,9 +70,9 @@ namespace Unity.IL2CPP.Bee.BuildLogic.Android
             // ARMv7/NDK 21+ predicate holds.
             compilerSettings.Add(ForMyPlatform, settings => settings.CodeGen == CodeGen.Master, (configuration, compiler) => compiler.WithLinkTimeOptimization(IsCompilerSizeOptimizationBuggy(configuration)));
 
-            var p = program.CompilerSettingsForAndroid();
-            p.Add(ForMyPlatform, compiler => compiler.WithThumb(false));
-            p.Add(ForMyPlatform, compiler => compiler.WithThumb(true),
+            var androidCompilerSettings = program.CompilerSettingsForAndroid();
+            androidCompilerSettings.Add(ForMyPlatform, compiler => compiler.WithThumb(false));
+            androidCompilerSettings.Add(ForMyPlatform, compiler => compiler.WithThumb(true),
                 BdwgcDirectory.Combine("extra/krait_signal_handler.c") // because this C file needs to be compiled in thumb mode, we need to hook in here after calling WithThumb(false)
                 );
 

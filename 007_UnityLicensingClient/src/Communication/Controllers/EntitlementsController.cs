@@ -106,14 +106,12 @@ namespace Unity.Licensing.Client.Communication.Controllers
                     {
                         // Requested entitlement is not a product entitlement.
                         // We need to validate that this is a licensed package.
-                        var isLicensedPackage = false;
                         if (m_PackageEnforcer != null && m_PackageEnforcer.IsInitialized)
                         {
                             if (m_PackageEnforcer.IsPackageLicensed(requestedEntitlementIdentifier))
                             {
                                 // OK, this is one of our supported package entitlement enable
-                                isLicensedPackage = true;
-                                auditItem.IsLicensedPackage = isLicensedPackage;
+                                auditItem.IsLicensedPackage = true;
                             }
                             else
                             {

@@ -94,6 +94,7 @@ namespace Unity.Licensing.Client.Services.Licensing
                     // entitlement file is removed rather than reported as an error.
                     return DeleteRevokedEntitlementLicense();
                 }
+                else
                 {
                     // Reached only when neither branch above returned; the failure code and
                     // message are passed back unchanged.
@@ -255,8 +256,6 @@ namespace Unity.Licensing.Client.Services.Licensing
         {
             transaction.Debug($"Getting ULF license request for {transaction.Command:G} operation");
 
-            var licenseRequestStream = transaction.LicenseRequestStream;
-            var licenseCommand = transaction.Command;
             if (string.IsNullOrEmpty(transaction.RxId))
             {
                 return Result.Fail<UlfTransaction>(
@@ -265,7 +264,7 @@ namespace Unity.Licensing.Client.Services.Licensing
                     transaction);
             }
 
-            var getLicenseResponse = await m_GenesisClient.GetLegacyLicense(licenseRequestStream, licenseCommand, transaction.TxId, transaction.RxId);
+            var getLicenseResponse = await m_GenesisClient.GetLegacyLicense(transaction.LicenseRequestStream, transaction.Command, transaction.TxId, transaction.RxId);
             if (!getLicenseResponse.Success)
             {
                 return Result.Fail(getLicenseResponse.Code, getLicenseResponse.Error, transaction);
@@ -297,8 +296,7 @@ namespace Unity.Licensing.Client.Services.Licensing
 
             // A missing response or Rx leaves RxId null, which GetUlfLicense later rejects with
             // code 502.
-            var rxId = sendLicenseDataResult.Value?.Rx;
-            transaction.RxId = rxId;
+            transaction.RxId = sendLicenseDataResult.Value?.Rx;
             transaction.LicenseRequestStream = ulfStreamForSecondRequest;
 
             return Result.Ok(transaction, sendLicenseDataResult.Code);
@@ -322,8 +320,7 @@ namespace Unity.Licensing.Client.Services.Licensing
 
             // This RxId overwrites the one from SendLicenseData; if the response has no
             // transaction it becomes null and the later fetch fails with 502.
-            var rxId = activationRequestResult.Value?.Transaction?.Rx;
-            transaction.RxId = rxId;
+            transaction.RxId = activationRequestResult.Value?.Transaction?.Rx;
             return Result.Ok(transaction, 200);
         }
 
@@ -399,7 +396,7 @@ namespace Unity.Licensing.Client.Services.Licensing
 
             // A missing EnvironmentUser context entry becomes an empty user name rather than a
             // failure.
-            if (!m_ContextProvider.TryGetValue("EnvironmentUser", out var user))
+            if (!m_ContextProvider.TryGetValue(MachineContextProvider.EnvironmentUser, out var user))
             {
                 user = string.Empty;
             }
